@@ -138,15 +138,15 @@ public static class Host
 
         Stopwatch clock = Stopwatch.StartNew();
         string shown = null;
+        List<Button> buttons = Buttons();
         while (!Engine.quit && !(inputEnded && typed.IsEmpty))
         {
-            List<Button> buttons = Buttons();
             if (typed.TryDequeue(out string line) && int.TryParse(line, out int n) && n >= 1 && n <= buttons.Count)
                 buttons[n - 1].onClick.Invoke();
             Engine.Frame((float)clock.Elapsed.TotalSeconds);
             clock.Restart();
             var screen = new StringBuilder();
-            Buttons(screen);
+            buttons = Buttons(screen);
             if (screen.ToString() != shown) Console.WriteLine(shown = screen.ToString());
             Thread.Sleep(20);
         }

@@ -73,7 +73,7 @@ public class DataController : MonoBehaviour
                 SceneManager.LoadScene("2_MenuScreen");  
             }else if (Application.platform == RuntimePlatform.IPhonePlayer){  
                 Debug.Log("iPhone");
-                string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath + "/Raw", gameDataLocal);
+                string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath, gameDataLocal);
 
                  WWW reader2 = new WWW(fileLocal);
                 yield return reader2;

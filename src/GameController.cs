@@ -58,7 +58,7 @@ public class GameController : MonoBehaviour
         panF = GameObject.FindGameObjectWithTag("panFalse");
         panF.gameObject.SetActive(false);
 
-        largo = questionPool.Length - 1;
+        largo = questionPool.Length;
         questionTotal.text = largo.ToString();
         GetListaRandom();
         playerScore = 0;
@@ -88,17 +88,18 @@ public class GameController : MonoBehaviour
 
     /// <summary>
     /// Fills questList with indices into questionPool. Every index is checked with Contains before
-    /// it is added, so no question repeats.
+    /// it is added, so no question repeats. After a repeated draw it keeps drawing until every index
+    /// is in.
     /// </summary>
     private void GetListaRandom()
     {
         for (int i = 0; i < questionPool.Length; i++)
         {
-            aleatoreo = Random.Range(1, questionPool.Length);
+            aleatoreo = Random.Range(0, questionPool.Length);
             if(questList.Contains(aleatoreo)){
-                for (int j = 0; j < questionPool.Length; j++)
+                while (questList.Count < questionPool.Length)
                 {
-                    aleatoreo = Random.Range(1, questionPool.Length);
+                    aleatoreo = Random.Range(0, questionPool.Length);
                     if(questList.Contains(aleatoreo))
                         continue;
                     questList.Add(aleatoreo);

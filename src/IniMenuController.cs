@@ -46,8 +46,9 @@ public class iniMenuController : MonoBehaviour
 
     /// <summary>
     /// Tries the server copy first. On a network or HTTP error it reads the copy in
-    /// StreamingAssets. Android needs a WWW request because File cannot read inside the APK. iOS
-    /// keeps the copy under Raw. On other platforms a failed request leaves the menu empty.
+    /// StreamingAssets. Android needs a WWW request because File cannot read inside the APK. On iOS
+    /// streamingAssetsPath already ends in Raw. On other platforms a failed request leaves the menu
+    /// empty.
     /// </summary>
     public IEnumerator loadMenuFile()
     {
@@ -86,7 +87,7 @@ public class iniMenuController : MonoBehaviour
                 loadMaterias(menuData);
             }else if (Application.platform == RuntimePlatform.IPhonePlayer){  
                 Debug.Log("iPhone");
-                string filePath = Path.Combine(Application.streamingAssetsPath + "/Raw", menuDataFileName);
+                string filePath = Path.Combine(Application.streamingAssetsPath, menuDataFileName);
 
                 WWW reader2 = new WWW(filePath);
                 yield return reader2;
@@ -245,6 +246,7 @@ public class iniMenuController : MonoBehaviour
         }
 
         //boton para regresar
+        btBackNiv.GetComponent<Button>().onClick.RemoveAllListeners();
         btBackNiv.GetComponent<Button>().onClick.AddListener(() => BackButtonNiv(materia, menuData));
         
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -86,10 +87,14 @@ public class GameTests : IDisposable
 
     static string[] Labels() => Host.Buttons().Select(Host.Label).ToArray();
 
-    static void Click(string label)
+    /// <summary>Clicks the button, runs a frame and says how many objects the click made.</summary>
+    static int Click(string label)
     {
+        int before = Engine.objects.Count;
         Host.Buttons().Single(b => Host.Label(b) == label).onClick.Invoke();
+        int made = Engine.objects.Count - before;
         Engine.Frame(0);
+        return made;
     }
 
     static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
@@ -156,11 +161,12 @@ public class GameTests : IDisposable
     {
         Boot();
         Assert.True(Frames(() => Labels().Contains("Ciencias")));
+        var levelsMade = new List<int>();
         for (int i = 0; i < 2; i++)
         {
             Click("Ciencias");
             Click("Ciencias 7");
-            Click("Volver a niveles");
+            levelsMade.Add(Click("Volver a niveles"));
             Assert.Equal(Levels, Labels());
             Click("Volver a materias");
             Assert.Equal(Subjects, Labels());
@@ -169,6 +175,8 @@ public class GameTests : IDisposable
         Click("Física 10");
         Click("Volver a niveles");
         Assert.Equal(new[] { "Física 10", "Volver a materias", "Salir" }, Labels());
+        // Each back click builds the level list once.
+        Assert.Single(levelsMade.Distinct());
     }
 
     [Fact]
@@ -199,7 +207,7 @@ public class GameTests : IDisposable
     {
         Boot();
         GameController game = StartRound();
-        Assert.Equal(("1", "3", "60"), (game.questionActual.text, game.questionTotal.text, game.timeRemainingDisplay.text));
+        Assert.Equal(("1", "4", "60"), (game.questionActual.text, game.questionTotal.text, game.timeRemainingDisplay.text));
         Click(Answer(false));
         Assert.True(game.panF.activeSelf);
         Engine.Frame(1);
@@ -221,6 +229,27 @@ public class GameTests : IDisposable
     }
 
     [Fact]
+    public void Round_AsksEveryQuestionOfTheFileOnce()
+    {
+        Boot();
+        // A faulty draw leaves a question out of about one round in six; thirty rounds show it.
+        for (int round = 0; round < 30; round++)
+        {
+            GameController game = StartRound();
+            var asked = new List<string>();
+            while (game.questionDisplay.activeSelf)
+            {
+                asked.Add(game.questionText.text);
+                Click(Answer(true));
+                Engine.Frame(2);
+            }
+            var questions = Find<DataController>().GetCurrentRoundData().questions.Select(q => q.questionText);
+            Assert.Equal(questions.Order(), asked.Order());
+            Click("Volver al menú");
+        }
+    }
+
+    [Fact]
     public void Quit_FromTheMenu()
     {
         Boot();
@@ -232,7 +261,7 @@ public class GameTests : IDisposable
     [Theory]
     [InlineData(RuntimePlatform.OSXEditor, "", true)]
     [InlineData(RuntimePlatform.Android, "", true)]
-    [InlineData(RuntimePlatform.IPhonePlayer, "Raw", true)]
+    [InlineData(RuntimePlatform.IPhonePlayer, "", true)]
     [InlineData(RuntimePlatform.OSXEditor, "Raw", false)]
     [InlineData(RuntimePlatform.LinuxPlayer, "", false)]
     public void NoServer_StreamingAssetsCopyByPlatform(RuntimePlatform platform, string copyTo, bool read)

@@ -30,6 +30,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
+        public void RemoveAllListeners() => listeners.Clear();
+
         /// <summary>The host's inspector wiring.</summary>
         public void AddPersistentListener(Object target, string method) => persistentCalls.Add((target, method));
 

@@ -124,6 +124,19 @@ public class GameTests : IDisposable
         return question.answers.First(a => a.isCorrect == right).answerText;
     }
 
+    /// <summary>Answers each question right, two seconds apart, until the round ends; gives the questions asked.</summary>
+    static List<string> AnswerRightToTheEnd(GameController game)
+    {
+        var asked = new List<string>();
+        while (game.questionDisplay.activeSelf)
+        {
+            asked.Add(game.questionText.text);
+            Click(Answer(true));
+            Engine.Frame(2);
+        }
+        return asked;
+    }
+
     [Fact]
     public void Start_KeepsTheDataControllerAndOpensTheMenu()
     {
@@ -218,11 +231,7 @@ public class GameTests : IDisposable
         Assert.True(game.panT.activeSelf);
         Engine.Frame(2);
         Assert.Equal(("10", false), (game.scoreDisplay.text, game.panT.activeSelf));
-        while (game.questionDisplay.activeSelf)
-        {
-            Click(Answer(true));
-            Engine.Frame(2);
-        }
+        AnswerRightToTheEnd(game);
         Assert.Equal(new[] { "Volver al menú", "Salir" }, Labels());
         Click("Salir");
         Assert.True(Engine.quit);
@@ -235,14 +244,7 @@ public class GameTests : IDisposable
         // A faulty draw leaves a question out of about one round in six; thirty rounds show it.
         for (int round = 0; round < 30; round++)
         {
-            GameController game = StartRound();
-            var asked = new List<string>();
-            while (game.questionDisplay.activeSelf)
-            {
-                asked.Add(game.questionText.text);
-                Click(Answer(true));
-                Engine.Frame(2);
-            }
+            List<string> asked = AnswerRightToTheEnd(StartRound());
             var questions = Find<DataController>().GetCurrentRoundData().questions.Select(q => q.questionText);
             Assert.Equal(questions.Order(), asked.Order());
             Click("Volver al menú");

@@ -36,19 +36,18 @@ public class DataController : MonoBehaviour
         string gameDataLocal = materia + "/" + nivel + "/" + gameDataFileName;
 
         Debug.Log("gameDataLocal : " + gameDataLocal);
-        UnityWebRequest xwww = UnityWebRequest.Get(filePath);
-        yield return xwww.SendWebRequest();
+        UnityWebRequest request = UnityWebRequest.Get(filePath);
+        yield return request.SendWebRequest();
 
-        if(xwww.isNetworkError || xwww.isHttpError)
+        if(request.isNetworkError || request.isHttpError)
         {
           
             if (Application.platform == RuntimePlatform.OSXEditor){  
                 Debug.Log("OSX Editor");
-                string filePathLocaloxee = System.IO.Path.Combine(Application.streamingAssetsPath, gameDataLocal);;
-                string menuResult;
-                if (File.Exists(filePathLocaloxee))  {  
-                    menuResult = File.ReadAllText(filePathLocaloxee);      
-                    GameData loadedData = JsonUtility.FromJson<GameData>(menuResult);
+                string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath, gameDataLocal);;
+                if (File.Exists(fileLocal))  {  
+                    string result = File.ReadAllText(fileLocal);      
+                    GameData loadedData = JsonUtility.FromJson<GameData>(result);
 
                     // The scene loads only after allRoundData is set, because GameController reads
                     // it in Start.
@@ -75,10 +74,10 @@ public class DataController : MonoBehaviour
                 Debug.Log("iPhone");
                 string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath, gameDataLocal);
 
-                 WWW reader2 = new WWW(fileLocal);
-                yield return reader2;
+                 WWW reader = new WWW(fileLocal);
+                yield return reader;
 
-                string result =  reader2.text;
+                string result =  reader.text;
                 GameData loadedData = JsonUtility.FromJson<GameData>(result);
 
                 allRoundData = loadedData.allRoundData;
@@ -87,7 +86,7 @@ public class DataController : MonoBehaviour
         }
         else
         {
-            string result = xwww.downloadHandler.text;
+            string result = request.downloadHandler.text;
             GameData loadedData = JsonUtility.FromJson<GameData>(result);
 
             allRoundData = loadedData.allRoundData;

@@ -54,10 +54,10 @@ public class iniMenuController : MonoBehaviour
     {
         string menuDataFileName = "menu.json";
         string menuPath = dataController.jsonPath + menuDataFileName;
-        UnityWebRequest xwww = UnityWebRequest.Get(menuPath);
-        yield return xwww.SendWebRequest();
+        UnityWebRequest request = UnityWebRequest.Get(menuPath);
+        yield return request.SendWebRequest();
 
-        if(xwww.isNetworkError || xwww.isHttpError)
+        if(request.isNetworkError || request.isHttpError)
         {
             string jsonMenu;
             if (Application.platform == RuntimePlatform.OSXEditor){  
@@ -89,10 +89,10 @@ public class iniMenuController : MonoBehaviour
                 Debug.Log("iPhone");
                 string filePath = Path.Combine(Application.streamingAssetsPath, menuDataFileName);
 
-                WWW reader2 = new WWW(filePath);
-                yield return reader2;
+                WWW reader = new WWW(filePath);
+                yield return reader;
 
-                jsonMenu = reader2.text;
+                jsonMenu = reader.text;
                 MenuData menuData = JsonUtility.FromJson<MenuData>(jsonMenu);
 
                 btBackMat.GetComponent<Button>().onClick.AddListener(() => BackButtonMat(menuData));
@@ -101,7 +101,7 @@ public class iniMenuController : MonoBehaviour
         }
         else
         {
-            string jsonMenu = xwww.downloadHandler.text;
+            string jsonMenu = request.downloadHandler.text;
             MenuData menuData = JsonUtility.FromJson<MenuData>(jsonMenu);
 
             btBackMat.GetComponent<Button>().onClick.AddListener(() => BackButtonMat(menuData));
@@ -124,34 +124,34 @@ public class iniMenuController : MonoBehaviour
 
         string [] materiasList = materias.Split('.');
         foreach (string mat in materiasList) {
-            string Nomatat = string.Empty;
+            string nomMateria = string.Empty;
             switch (mat){
                 case "ciencias":
-                    Nomatat = menuData.nom_ciencias;
+                    nomMateria = menuData.nom_ciencias;
                     break;
                 case "sociales":
-                    Nomatat = menuData.nom_sociales;
+                    nomMateria = menuData.nom_sociales;
                     break;
                 case "espanol":
-                    Nomatat = menuData.nom_espanol;
+                    nomMateria = menuData.nom_espanol;
                     break;
                 case "matematica":
-                    Nomatat = menuData.nom_matematica;
+                    nomMateria = menuData.nom_matematica;
                     break;
                 case "civica":
-                    Nomatat = menuData.nom_civica;
+                    nomMateria = menuData.nom_civica;
                     break;
                 case "biologia":
-                    Nomatat = menuData.nom_biologia;
+                    nomMateria = menuData.nom_biologia;
                     break;
                 case "fisica":
-                    Nomatat = menuData.nom_fisica;
+                    nomMateria = menuData.nom_fisica;
                     break;
                 case "quimica":
-                    Nomatat = menuData.nom_quimica;
+                    nomMateria = menuData.nom_quimica;
                     break;
             }
-            MatList.Add(Nomatat);
+            MatList.Add(nomMateria);
         }
 
         //mostrar materias
@@ -179,9 +179,9 @@ public class iniMenuController : MonoBehaviour
 
         // Destroy takes effect at the end of the frame. The search runs before the new buttons
         // exist, so only the old ones are removed.
-        GameObject[] loadOption = GameObject.FindGameObjectsWithTag("menuOptionHide");
+        GameObject[] oldOptions = GameObject.FindGameObjectsWithTag("menuOptionHide");
 
-        foreach(GameObject opt in loadOption)
+        foreach(GameObject opt in oldOptions)
         {
             Destroy(opt, 0F);
         }
@@ -261,9 +261,9 @@ public class iniMenuController : MonoBehaviour
         //mostrar botón
         btBackNiv.gameObject.SetActive(true);
 
-        GameObject[] loadOption = GameObject.FindGameObjectsWithTag("menuOptionHide");
+        GameObject[] oldOptions = GameObject.FindGameObjectsWithTag("menuOptionHide");
 
-        foreach(GameObject opt in loadOption)
+        foreach(GameObject opt in oldOptions)
         {
             Destroy(opt, 0F);
         }
@@ -394,9 +394,9 @@ public class iniMenuController : MonoBehaviour
         //ocultar botón
         btBackMat.gameObject.SetActive(false);
 
-        GameObject[] loadOption = GameObject.FindGameObjectsWithTag("menuOptionHide");
+        GameObject[] oldOptions = GameObject.FindGameObjectsWithTag("menuOptionHide");
 
-        foreach(GameObject opt in loadOption)
+        foreach(GameObject opt in oldOptions)
         {
             Destroy(opt, 0F);
         }
@@ -414,9 +414,9 @@ public class iniMenuController : MonoBehaviour
         //ocultar botón
         btBackNiv.gameObject.SetActive(false);
 
-        GameObject[] loadOption = GameObject.FindGameObjectsWithTag("menuOptionHide");
+        GameObject[] oldOptions = GameObject.FindGameObjectsWithTag("menuOptionHide");
 
-        foreach(GameObject opt in loadOption)
+        foreach(GameObject opt in oldOptions)
         {
             Destroy(opt, 0F);
         }

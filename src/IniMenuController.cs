@@ -157,7 +157,7 @@ public class iniMenuController : MonoBehaviour
         //mostrar materias
         foreach (string str in MatList) {
             // foreach gives each lambda its own str, so every button passes its own label.
-            GameObject button = Instantiate(Button_Template) as GameObject;
+            GameObject button = Instantiate(Button_Template);
             // The template is inactive, so each clone must be switched on. Staying inactive also
             // keeps the template out of the tag searches that purge old options.
             button.SetActive(true);
@@ -183,7 +183,7 @@ public class iniMenuController : MonoBehaviour
 
         foreach(GameObject opt in oldOptions)
         {
-            Destroy(opt, 0F);
+            Destroy(opt);
         }
 
         string nivels = string.Empty;
@@ -237,7 +237,7 @@ public class iniMenuController : MonoBehaviour
 
         //mostrar niveles por materia
         foreach (string strNiv in NivList) {
-            GameObject button = Instantiate(Button_Template) as GameObject;
+            GameObject button = Instantiate(Button_Template);
             button.SetActive(true);
             button.transform.SetParent(Button_Template.transform.parent);
             button.transform.localScale = Vector3.one;
@@ -265,7 +265,7 @@ public class iniMenuController : MonoBehaviour
 
         foreach(GameObject opt in oldOptions)
         {
-            Destroy(opt, 0F);
+            Destroy(opt);
         }
         string temas = string.Empty;
 
@@ -374,7 +374,7 @@ public class iniMenuController : MonoBehaviour
 
         //mostrar temas por materia
         foreach (string strTem in TemList) {
-            GameObject button = Instantiate(Button_Template) as GameObject;
+            GameObject button = Instantiate(Button_Template);
             button.SetActive(true);
             button.transform.SetParent(Button_Template.transform.parent);
             button.transform.localScale = Vector3.one;
@@ -398,7 +398,7 @@ public class iniMenuController : MonoBehaviour
 
         foreach(GameObject opt in oldOptions)
         {
-            Destroy(opt, 0F);
+            Destroy(opt);
         }
         MatList.Clear();
         NivList.Clear();
@@ -418,7 +418,7 @@ public class iniMenuController : MonoBehaviour
 
         foreach(GameObject opt in oldOptions)
         {
-            Destroy(opt, 0F);
+            Destroy(opt);
         }
         NivList.Clear();
         TemList.Clear();

@@ -50,7 +50,7 @@ namespace UnityEngine
         }
 
         /// <summary>Takes effect at the end of the frame.</summary>
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
             Engine.destroys.Add(obj);
         }

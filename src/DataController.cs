@@ -44,7 +44,7 @@ public class DataController : MonoBehaviour
           
             if (Application.platform == RuntimePlatform.OSXEditor){  
                 Debug.Log("OSX Editor");
-                string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath, gameDataLocal);;
+                string fileLocal = Path.Combine(Application.streamingAssetsPath, gameDataLocal);
                 if (File.Exists(fileLocal))  {  
                     string result = File.ReadAllText(fileLocal);      
                     GameData loadedData = JsonUtility.FromJson<GameData>(result);
@@ -61,7 +61,7 @@ public class DataController : MonoBehaviour
                    
                 // On Android StreamingAssets is inside the APK, so it is read with a web request
                 // instead of File.
-                string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath , gameDataLocal);
+                string fileLocal = Path.Combine(Application.streamingAssetsPath , gameDataLocal);
                 WWW reader = new WWW(fileLocal);
                 yield return reader;
 
@@ -72,7 +72,7 @@ public class DataController : MonoBehaviour
                 SceneManager.LoadScene("2_MenuScreen");  
             }else if (Application.platform == RuntimePlatform.IPhonePlayer){  
                 Debug.Log("iPhone");
-                string fileLocal = System.IO.Path.Combine(Application.streamingAssetsPath, gameDataLocal);
+                string fileLocal = Path.Combine(Application.streamingAssetsPath, gameDataLocal);
 
                  WWW reader = new WWW(fileLocal);
                 yield return reader;

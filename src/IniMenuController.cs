@@ -62,7 +62,7 @@ public class iniMenuController : MonoBehaviour
             string jsonMenu;
             if (Application.platform == RuntimePlatform.OSXEditor){  
                 Debug.Log("OSX Editor");
-                string filePath = Path.Combine(Application.streamingAssetsPath, menuDataFileName);;
+                string filePath = Path.Combine(Application.streamingAssetsPath, menuDataFileName);
                 if (File.Exists(filePath))  {  
                     jsonMenu = File.ReadAllText(filePath);      
                     MenuData menuData = JsonUtility.FromJson<MenuData>(jsonMenu);
@@ -108,8 +108,8 @@ public class iniMenuController : MonoBehaviour
             loadMaterias(menuData);
 
             // Saves the downloaded text at the same path the editor fallback reads.
-            string savePath = Path.Combine(Application.streamingAssetsPath, menuDataFileName);;
-            System.IO.File.WriteAllText(savePath, jsonMenu);
+            string savePath = Path.Combine(Application.streamingAssetsPath, menuDataFileName);
+            File.WriteAllText(savePath, jsonMenu);
         }  
     }
 
@@ -195,7 +195,7 @@ public class iniMenuController : MonoBehaviour
                 {"Estudios Sociales", 1},{"Español", 2},{"Matemática", 3},{"Cívica", 4},
                 {"Biología", 5}, {"Física", 6},{"Química", 7}};
 
-            {if(materias.TryGetValue(materia, out int value)){
+            if(materias.TryGetValue(materia, out int value)){
                 switch (value){
                     case 0:
                         nivels = menuData.nivel_ciencias;
@@ -222,7 +222,7 @@ public class iniMenuController : MonoBehaviour
                         nivels = menuData.nivel_quimica;
                         break;
                 }
-             }}
+             }
         }
 
         // Levels are joined by '.'. For example, "7.8.9" gives buttons labelled "Ciencias 7",
